@@ -138,5 +138,22 @@ namespace Keyboard
                 Assert.Equal(new Point(0, 300), form.Location);
             }
         }
+        [Fact]
+        public void ShowsAndHidesAgainAtTheRightEdge()
+        {
+            using (TestKeyboard form = new TestKeyboard())
+            {
+                int right = Screen.PrimaryScreen.Bounds.Width;
+                int y = form.Location.Y;
+                form.Location = new Point(right - MIN_WIDTH, y);
+                form.Enter();
+                Assert.Equal(new Rectangle(right - form.MaxWidth, y, form.MaxWidth, form.Height), form.Bounds);
+                form.Leave();
+                Assert.Equal(new Rectangle(right - MIN_WIDTH, y, MIN_WIDTH, form.Height), form.Bounds);
+                form.Bounds = new Rectangle(right - form.MaxWidth, y, form.MaxWidth, form.Height);
+                Assert.True(WaitFor(() => form.Width == MIN_WIDTH, 3000));
+                Assert.Equal(new Point(right - MIN_WIDTH, y), form.Location);
+            }
+        }
     }
 }

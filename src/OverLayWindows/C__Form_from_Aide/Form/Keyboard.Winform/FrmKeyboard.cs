@@ -113,7 +113,7 @@ namespace Keyboard
 
             if (this.Width != MIN_WIDTH)
             {
-                if ((this.Location.X + 100) >= Screen.PrimaryScreen.Bounds.Width)
+                if ((this.Location.X + MAX_WIDTH) >= Screen.PrimaryScreen.Bounds.Width)
                 {
                     //靠右，隐藏
                     this.Width = MIN_WIDTH;
@@ -175,7 +175,7 @@ namespace Keyboard
             }
             if (this._bFocus == false && this.Width != MIN_WIDTH)
             {
-                if ((this.Location.X + 100) >= Screen.PrimaryScreen.Bounds.Width)
+                if ((this.Location.X + MAX_WIDTH) >= Screen.PrimaryScreen.Bounds.Width)
                 {
                     //靠右，隐藏
                     this.DesktopLocation = new Point(Screen.PrimaryScreen.Bounds.Width - MIN_WIDTH, this.Location.Y);
