@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.Drawing;
+using System.IO;
 using System.Threading;
 using System.Windows.Forms;
 using Xunit;
@@ -122,6 +123,18 @@ namespace Keyboard
                 int first = Keyboards()[0].Id;
                 form.ReleaseAt(300, 200, MouseButtons.Left);
                 Assert.True(WaitFor(() => Keyboards().Length == 1 && Keyboards()[0].Id != first, 3000));
+                //找不到键盘程序时, 抬起只结束旧的, 不抛出异常
+                string osk = "/WINDOWS/system32/osk.exe";
+                File.Move(osk, osk + ".bak");
+                try
+                {
+                    form.ReleaseAt(300, 200, MouseButtons.Left);
+                }
+                finally
+                {
+                    File.Move(osk + ".bak", osk);
+                }
+                Assert.True(WaitFor(() => Keyboards().Length == 0, 3000));
             }
         }
         [Fact]

@@ -205,7 +205,13 @@ namespace Keyboard
             }
             catch
             {
-                Process.Start(@"C:\WINDOWS\system32\osk.exe");
+                try
+                {
+                    Process.Start(@"C:\WINDOWS\system32\osk.exe");
+                }
+                catch
+                {
+                }
             }
         }
         protected override void Dispose(bool disposing)
