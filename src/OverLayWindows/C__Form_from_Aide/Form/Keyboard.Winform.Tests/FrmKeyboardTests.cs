@@ -24,11 +24,11 @@ namespace Keyboard
                 Cursor.Position = new Point(Screen.PrimaryScreen.Bounds.Width / 2, Screen.PrimaryScreen.Bounds.Height - 1);
                 this.Show();
             }
-            public void Enter()
+            public void PointerEnter()
             {
                 this.OnMouseEnter(EventArgs.Empty);
             }
-            public void Leave()
+            public void PointerLeave()
             {
                 this.OnMouseLeave(EventArgs.Empty);
             }
@@ -91,9 +91,9 @@ namespace Keyboard
             using (TestKeyboard form = new TestKeyboard())
             {
                 int y = form.Location.Y;
-                form.Enter();
+                form.PointerEnter();
                 Assert.Equal(new Rectangle(0, y, form.MaxWidth, form.Height), form.Bounds);
-                form.Leave();
+                form.PointerLeave();
                 Assert.Equal(new Rectangle(0, y, MIN_WIDTH, form.Height), form.Bounds);
             }
         }
@@ -159,9 +159,9 @@ namespace Keyboard
                 int right = Screen.PrimaryScreen.Bounds.Width;
                 int y = form.Location.Y;
                 form.Location = new Point(right - MIN_WIDTH, y);
-                form.Enter();
+                form.PointerEnter();
                 Assert.Equal(new Rectangle(right - form.MaxWidth, y, form.MaxWidth, form.Height), form.Bounds);
-                form.Leave();
+                form.PointerLeave();
                 Assert.Equal(new Rectangle(right - MIN_WIDTH, y, MIN_WIDTH, form.Height), form.Bounds);
                 form.Bounds = new Rectangle(right - form.MaxWidth, y, form.MaxWidth, form.Height);
                 Assert.True(WaitFor(() => form.Width == MIN_WIDTH, 3000));
