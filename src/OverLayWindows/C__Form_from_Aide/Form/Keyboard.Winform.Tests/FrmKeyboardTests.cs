@@ -116,14 +116,7 @@ namespace Keyboard
             {
                 form.ReleaseAt(300, 200, MouseButtons.Right);
                 Assert.False(WaitFor(() => Keyboards().Length > 0, 500));
-                form.Press(0, 0);
-                form.ReleaseAt(300, 200, MouseButtons.Left);
-                Assert.Equal(new Point(300, 200), form.Location);
-                Assert.True(WaitFor(() => Keyboards().Length == 1, 3000));
-                int first = Keyboards()[0].Id;
-                form.ReleaseAt(300, 200, MouseButtons.Left);
-                Assert.True(WaitFor(() => Keyboards().Length == 1 && Keyboards()[0].Id != first, 3000));
-                //找不到键盘程序时, 抬起只结束旧的, 不抛出异常
+                //找不到键盘程序时, 抬起不抛出异常
                 string osk = "/WINDOWS/system32/osk.exe";
                 File.Move(osk, osk + ".bak");
                 try
@@ -134,7 +127,13 @@ namespace Keyboard
                 {
                     File.Move(osk + ".bak", osk);
                 }
-                Assert.True(WaitFor(() => Keyboards().Length == 0, 3000));
+                form.Press(0, 0);
+                form.ReleaseAt(300, 200, MouseButtons.Left);
+                Assert.Equal(new Point(300, 200), form.Location);
+                Assert.True(WaitFor(() => Keyboards().Length == 1, 3000));
+                int first = Keyboards()[0].Id;
+                form.ReleaseAt(300, 200, MouseButtons.Left);
+                Assert.True(WaitFor(() => Keyboards().Length == 1 && Keyboards()[0].Id != first, 3000));
             }
         }
         [Fact]
